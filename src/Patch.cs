@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using System;
+using TaleWorlds.Library;
+using HarmonyLib;
+using TaleWorlds.CampaignSystem.Actions;
+using TaleWorlds.CampaignSystem.ViewModelCollection.ClanManagement.Categories;
+using TaleWorlds.Core;
+using TaleWorlds.CampaignSystem;
+
+namespace CreatNewClan
+{
+    /// <summary>
+    /// Runs before every ExecuteCommand on any ViewModel, so the cast below yields null for view
+    /// models other than ClanMembersVM.
+    /// </summary>
+    [HarmonyPatch(typeof(ViewModel), "ExecuteCommand")]
+    public class Patch
+    {
+        public static bool Prefix(ViewModel __instance, ref String commandName)
+        {
+            var temp = __instance as ClanMembersVM;
+            if (commandName == "ExecuteBodySwap")
+            {
+                // Only a party leader who is not a prisoner can be taken over, and the taken hero
+                // also becomes leader of its clan.
+                if (temp.CurrentSelectedMember.GetHero().IsPartyLeader && !temp.CurrentSelectedMember.GetHero().IsPrisoner)
+                {
+                    ChangePlayerCharacterAction.Apply(temp.CurrentSelectedMember.GetHero());
+                    temp.CurrentSelectedMember.GetHero().Clan.SetLeader(temp.CurrentSelectedMember.GetHero());
+                }
+            }
+            if (commandName == "RebuildClan")
+            {
+                // The member must be free, lead no party, be neither the player, the player's
+                // parent nor the player's spouse, and be older than 19.
+                if (!temp.CurrentSelectedMember.GetHero().IsPrisoner && !temp.CurrentSelectedMember.GetHero().IsPartyLeader && temp.CurrentSelectedMember.GetHero() != Hero.MainHero && 
+                    !temp.CurrentSelectedMember.GetHero().Children.Contains(Hero.MainHero) && temp.CurrentSelectedMember.GetHero().Spouse != Hero.MainHero && temp.CurrentSelectedMember.GetHero().Age > 19f)
+                {
+                    Hero hero;
+                    hero = temp.CurrentSelectedMember.GetHero();
+                    bool TFR;
+                    TFR = Hero.MainHero.Children.Contains(hero);
+                    Hero Father_temp;
+                    Hero Mother_temp;
+                    // A child of the player is detached from both parents first, because the
+                    // parent links are replaced with a generated hero in Createnewclan.
+                    if (TFR)
+                    {
+                        Father_temp = hero.Father;
+                        Mother_temp = hero.Mother;
+                        hero.Mother = null;
+                        hero.Father = null;
+
+                        Father_temp.Children.Remove(hero);
+                        Mother_temp.Children.Remove(hero);
+                    }
+                    // Clan and settlement are read before firing, since firing takes the hero out
+                    // of the old clan.
+                    var Oldclan = hero.Clan;
+                    Settlement curSet = temp.CurrentSelectedMember.GetHero().CurrentSettlement;
+                    RemoveCompanionAction.ApplyByFire(temp.CurrentSelectedMember.GetHero().Clan, temp.CurrentSelectedMember.GetHero());
+                    
+                    // First refresh drops the fired hero from the list before the new clan is
+                    // built.
+                    temp.RefreshMembersList(); //先刷新人员名单,这样可以将原来的城主从名单中除去
+                    RebuildClan(hero, Hero.MainHero.HomeSettlement, Oldclan, TFR);
+                    temp.RefreshMembersList(); //再刷新,这样才可应用改变的名单
+
+                }
+            }
+            // Always returns true, so the game's own handler for the command still runs after
+            // these changes.
+            return true;
+        }
+
+        public static void RefocusHero(Hero hero)
+        {
+            int num = 0;
+            foreach (SkillObject skill in DefaultSkills.GetAllSkills())
+            {
+                // Only positive focus values are summed back as unspent points, capped at 999.
+                int focus = hero.HeroDeveloper.GetFocus(skill);
+                if (focus > 0)
+                {
+                    num += focus;
+                }
+            }
+            hero.HeroDeveloper.UnspentFocusPoints += MBMath.ClampInt(num, 0, 999);
+            hero.HeroDeveloper.ClearFocuses();
+        }
+
+        public static void ReAttHero(Hero hero)
+        {
+            int num = 0;
+            // Every attribute from Vigor up to NumCharacterAttributes is zeroed and its total
+            // returned as unspent points, capped at 999.
+            for (CharacterAttributesEnum characterAttributesEnum = CharacterAttributesEnum.Vigor; characterAttributesEnum < CharacterAttributesEnum.NumCharacterAttributes; characterAttributesEnum++)
+            {
+                int attributeValue = hero.GetAttributeValue(characterAttributesEnum);
+                num += attributeValue;
+                hero.SetAttributeValue(characterAttributesEnum, 0);
+            }
+            hero.HeroDeveloper.UnspentAttributePoints += MBMath.ClampInt(num, 0, 999);
+        }
+
+        public static void RebuildClan(Hero hero, Settlement settlement, Clan oldclan, bool ff)
+        {
+            var temp = hero.Clan;
+            Createnewclan(settlement, hero, oldclan, ff);
+        }
+
+        public static Clan Createnewclan(Settlement settlement, Hero owner, Clan oldclan, bool ff)
+        {
+            Clan clan = MBObjectManager.Instance.CreateObject<Clan>();
+            
+            Random rd = new Random();
+            // Seed for the random clan banner, from 1 to 511.
+            var banner = rd.Next(1, 512); //for random banner
+            clan.InitializeClan(owner.FirstName, owner.FirstName, Hero.MainHero.Culture, Banner.CreateRandomClanBanner(banner));
+            clan.SetLeader(owner);
+            clan.InitialPosition = settlement.GatePosition;
+            clan.LabelColor = settlement.MapFaction.LabelColor;
+            clan.Color = settlement.MapFaction.Color;
+            clan.Color2 = settlement.MapFaction.Color2;
+            AddCompanionAction.Apply(clan, owner);
+            owner.Clan = clan;
+            clan.SetLeader(owner);
+            clan.Name = owner.FirstName;
+            // The party spawns at the player's position, not at the settlement gate used as the
+            // clan's initial position.
+            MobileParty mp = clan.CreateNewMobilePartyAtPosition(owner, Hero.MainHero.GetPosition().AsVec2);
+            List<CharacterObject> list = new List<CharacterObject>();
+            foreach (CharacterObject characterObject2 in CharacterObject.Templates)
+            {
+                if (characterObject2.Occupation == Occupation.Wanderer && characterObject2.Culture == settlement.Culture)
+                {
+                    list.Add(characterObject2);
+                }
+            }
+            // Throws if no wanderer template shares the settlement's culture, because the list is
+            // then empty.
+            mp.Party.Owner = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, 19);
+            Hero hero = mp.Party.Owner;
+            // The companion is given the opposite gender of the owner.
+            mp.Party.Owner.UpdatePlayerGender(!owner.IsFemale);
+            mp.MemberRoster.AddToCounts(hero.CharacterObject, 1, false, 0, 0, true, -1);
+            int skillLevel = MBMath.ClampInt(1, DefaultTraits.Commander.MinValue, DefaultTraits.Commander.MaxValue);
+            hero.SetTraitLevel(DefaultTraits.Commander, skillLevel);
+            hero.ChangeState(Hero.CharacterStates.Active);
+            hero.Clan = clan;
+            // Leadership passes briefly to the companion while it takes the party, then returns to
+            // the owner.
+            clan.SetLeader(mp.Party.Owner);
+            mp.ChangePartyLeader(hero.CharacterObject, false);
+            clan.SetLeader(owner);
+
+
+            if (ff)
+            {
+                Hero hero1;
+                // The placeholder parent is a dead hero 29 years older than the owner and is set
+                // as both father and mother.
+                hero1 = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, (int)owner.Age + 29);
+                hero1.UpdatePlayerGender(false);
+                hero1.ChangeState(Hero.CharacterStates.Dead);
+                owner.Father = hero1;
+                owner.Mother = hero1;
+                owner.Father.Clan = clan;
+            }
+            clan.ClanJoinFaction(oldclan.Kingdom);
+            mp.ChangePartyLeader(owner.CharacterObject, false);
+            owner.ChangeState(Hero.CharacterStates.Active);
+            // A non-wanderer owner is married to the companion, and the companion ends up as clan
+            // leader.
+            if (owner.CharacterObject.Occupation != Occupation.Wanderer)
+            {
+                owner.Spouse = hero;
+                hero.Spouse = owner;
+                clan.SetLeader(hero);
+            }
+
+            return clan;
+        }
+    }
+}
