@@ -37,28 +37,23 @@ namespace CreatNewClan
                 if (!temp.CurrentSelectedMember.GetHero().IsPrisoner && !temp.CurrentSelectedMember.GetHero().IsPartyLeader && temp.CurrentSelectedMember.GetHero() != Hero.MainHero && 
                     !temp.CurrentSelectedMember.GetHero().Children.Contains(Hero.MainHero) && temp.CurrentSelectedMember.GetHero().Spouse != Hero.MainHero && temp.CurrentSelectedMember.GetHero().Age > 19f)
                 {
-                    Hero hero;
-                    hero = temp.CurrentSelectedMember.GetHero();
-                    bool TFR;
-                    TFR = Hero.MainHero.Children.Contains(hero);
-                    Hero Father_temp;
-                    Hero Mother_temp;
+                    Hero hero = temp.CurrentSelectedMember.GetHero();
+                    bool TFR = Hero.MainHero.Children.Contains(hero);
                     // A child of the player is detached from both parents first, because the
                     // parent links are replaced with a generated hero in Createnewclan.
                     if (TFR)
                     {
-                        Father_temp = hero.Father;
-                        Mother_temp = hero.Mother;
+                        Hero Father_temp = hero.Father;
+                        Hero Mother_temp = hero.Mother;
                         hero.Mother = null;
                         hero.Father = null;
 
                         Father_temp.Children.Remove(hero);
                         Mother_temp.Children.Remove(hero);
                     }
-                    // Clan and settlement are read before firing, since firing takes the hero out
-                    // of the old clan.
+                    // The clan is read before firing, since firing takes the hero out of the old
+                    // clan.
                     var Oldclan = hero.Clan;
-                    Settlement curSet = temp.CurrentSelectedMember.GetHero().CurrentSettlement;
                     RemoveCompanionAction.ApplyByFire(temp.CurrentSelectedMember.GetHero().Clan, temp.CurrentSelectedMember.GetHero());
                     
                     // First refresh drops the fired hero from the list before the new clan is
@@ -106,7 +101,6 @@ namespace CreatNewClan
 
         public static void RebuildClan(Hero hero, Settlement settlement, Clan oldclan, bool ff)
         {
-            var temp = hero.Clan;
             Createnewclan(settlement, hero, oldclan, ff);
         }
 
@@ -158,10 +152,9 @@ namespace CreatNewClan
 
             if (ff)
             {
-                Hero hero1;
                 // The placeholder parent is a dead hero 29 years older than the owner and is set
                 // as both father and mother.
-                hero1 = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, (int)owner.Age + 29);
+                Hero hero1 = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, (int)owner.Age + 29);
                 hero1.UpdatePlayerGender(false);
                 hero1.ChangeState(Hero.CharacterStates.Dead);
                 owner.Father = hero1;
