@@ -19,48 +19,48 @@ namespace CreatNewClan
     {
         public static bool Prefix(ViewModel __instance, ref String commandName)
         {
-            var temp = __instance as ClanMembersVM;
+            var screen = __instance as ClanMembersVM;
             if (commandName == "ExecuteBodySwap")
             {
                 // Only a party leader who is not a prisoner can be taken over, and the taken hero
                 // also becomes leader of its clan.
-                if (temp.CurrentSelectedMember.GetHero().IsPartyLeader && !temp.CurrentSelectedMember.GetHero().IsPrisoner)
+                if (screen.CurrentSelectedMember.GetHero().IsPartyLeader && !screen.CurrentSelectedMember.GetHero().IsPrisoner)
                 {
-                    ChangePlayerCharacterAction.Apply(temp.CurrentSelectedMember.GetHero());
-                    temp.CurrentSelectedMember.GetHero().Clan.SetLeader(temp.CurrentSelectedMember.GetHero());
+                    ChangePlayerCharacterAction.Apply(screen.CurrentSelectedMember.GetHero());
+                    screen.CurrentSelectedMember.GetHero().Clan.SetLeader(screen.CurrentSelectedMember.GetHero());
                 }
             }
             if (commandName == "RebuildClan")
             {
                 // The member must be free, lead no party, be neither the player, the player's
                 // parent nor the player's spouse, and be older than 19.
-                if (!temp.CurrentSelectedMember.GetHero().IsPrisoner && !temp.CurrentSelectedMember.GetHero().IsPartyLeader && temp.CurrentSelectedMember.GetHero() != Hero.MainHero && 
-                    !temp.CurrentSelectedMember.GetHero().Children.Contains(Hero.MainHero) && temp.CurrentSelectedMember.GetHero().Spouse != Hero.MainHero && temp.CurrentSelectedMember.GetHero().Age > 19f)
+                if (!screen.CurrentSelectedMember.GetHero().IsPrisoner && !screen.CurrentSelectedMember.GetHero().IsPartyLeader && screen.CurrentSelectedMember.GetHero() != Hero.MainHero && 
+                    !screen.CurrentSelectedMember.GetHero().Children.Contains(Hero.MainHero) && screen.CurrentSelectedMember.GetHero().Spouse != Hero.MainHero && screen.CurrentSelectedMember.GetHero().Age > 19f)
                 {
-                    Hero hero = temp.CurrentSelectedMember.GetHero();
-                    bool TFR = Hero.MainHero.Children.Contains(hero);
+                    Hero hero = screen.CurrentSelectedMember.GetHero();
+                    bool isPlayerChild = Hero.MainHero.Children.Contains(hero);
                     // A child of the player is detached from both parents first, because the
                     // parent links are replaced with a generated hero in Createnewclan.
-                    if (TFR)
+                    if (isPlayerChild)
                     {
-                        Hero Father_temp = hero.Father;
-                        Hero Mother_temp = hero.Mother;
+                        Hero father = hero.Father;
+                        Hero mother = hero.Mother;
                         hero.Mother = null;
                         hero.Father = null;
 
-                        Father_temp.Children.Remove(hero);
-                        Mother_temp.Children.Remove(hero);
+                        father.Children.Remove(hero);
+                        mother.Children.Remove(hero);
                     }
                     // The clan is read before firing, since firing takes the hero out of the old
                     // clan.
-                    var Oldclan = hero.Clan;
-                    RemoveCompanionAction.ApplyByFire(temp.CurrentSelectedMember.GetHero().Clan, temp.CurrentSelectedMember.GetHero());
+                    var oldClan = hero.Clan;
+                    RemoveCompanionAction.ApplyByFire(screen.CurrentSelectedMember.GetHero().Clan, screen.CurrentSelectedMember.GetHero());
                     
                     // First refresh drops the fired hero from the list before the new clan is
                     // built.
-                    temp.RefreshMembersList(); //先刷新人员名单,这样可以将原来的城主从名单中除去
-                    RebuildClan(hero, Hero.MainHero.HomeSettlement, Oldclan, TFR);
-                    temp.RefreshMembersList(); //再刷新,这样才可应用改变的名单
+                    screen.RefreshMembersList(); //先刷新人员名单,这样可以将原来的城主从名单中除去
+                    RebuildClan(hero, Hero.MainHero.HomeSettlement, oldClan, isPlayerChild);
+                    screen.RefreshMembersList(); //再刷新,这样才可应用改变的名单
 
                 }
             }
@@ -71,40 +71,40 @@ namespace CreatNewClan
 
         public static void RefocusHero(Hero hero)
         {
-            int num = 0;
+            int total = 0;
             foreach (SkillObject skill in DefaultSkills.GetAllSkills())
             {
                 // Only positive focus values are summed back as unspent points, capped at 999.
                 int focus = hero.HeroDeveloper.GetFocus(skill);
                 if (focus > 0)
                 {
-                    num += focus;
+                    total += focus;
                 }
             }
-            hero.HeroDeveloper.UnspentFocusPoints += MBMath.ClampInt(num, 0, 999);
+            hero.HeroDeveloper.UnspentFocusPoints += MBMath.ClampInt(total, 0, 999);
             hero.HeroDeveloper.ClearFocuses();
         }
 
         public static void ReAttHero(Hero hero)
         {
-            int num = 0;
+            int total = 0;
             // Every attribute from Vigor up to NumCharacterAttributes is zeroed and its total
             // returned as unspent points, capped at 999.
             for (CharacterAttributesEnum characterAttributesEnum = CharacterAttributesEnum.Vigor; characterAttributesEnum < CharacterAttributesEnum.NumCharacterAttributes; characterAttributesEnum++)
             {
                 int attributeValue = hero.GetAttributeValue(characterAttributesEnum);
-                num += attributeValue;
+                total += attributeValue;
                 hero.SetAttributeValue(characterAttributesEnum, 0);
             }
-            hero.HeroDeveloper.UnspentAttributePoints += MBMath.ClampInt(num, 0, 999);
+            hero.HeroDeveloper.UnspentAttributePoints += MBMath.ClampInt(total, 0, 999);
         }
 
-        public static void RebuildClan(Hero hero, Settlement settlement, Clan oldclan, bool ff)
+        public static void RebuildClan(Hero hero, Settlement settlement, Clan oldClan, bool isPlayerChild)
         {
-            Createnewclan(settlement, hero, oldclan, ff);
+            Createnewclan(settlement, hero, oldClan, isPlayerChild);
         }
 
-        public static Clan Createnewclan(Settlement settlement, Hero owner, Clan oldclan, bool ff)
+        public static Clan Createnewclan(Settlement settlement, Hero owner, Clan oldClan, bool isPlayerChild)
         {
             Clan clan = MBObjectManager.Instance.CreateObject<Clan>();
             
@@ -125,52 +125,52 @@ namespace CreatNewClan
             // clan's initial position.
             MobileParty mp = clan.CreateNewMobilePartyAtPosition(owner, Hero.MainHero.GetPosition().AsVec2);
             List<CharacterObject> list = new List<CharacterObject>();
-            foreach (CharacterObject characterObject2 in CharacterObject.Templates)
+            foreach (CharacterObject characterObject in CharacterObject.Templates)
             {
-                if (characterObject2.Occupation == Occupation.Wanderer && characterObject2.Culture == settlement.Culture)
+                if (characterObject.Occupation == Occupation.Wanderer && characterObject.Culture == settlement.Culture)
                 {
-                    list.Add(characterObject2);
+                    list.Add(characterObject);
                 }
             }
             // Throws if no wanderer template shares the settlement's culture, because the list is
             // then empty.
             mp.Party.Owner = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, 19);
-            Hero hero = mp.Party.Owner;
+            Hero companion = mp.Party.Owner;
             // The companion is given the opposite gender of the owner.
             mp.Party.Owner.UpdatePlayerGender(!owner.IsFemale);
-            mp.MemberRoster.AddToCounts(hero.CharacterObject, 1, false, 0, 0, true, -1);
-            int skillLevel = MBMath.ClampInt(1, DefaultTraits.Commander.MinValue, DefaultTraits.Commander.MaxValue);
-            hero.SetTraitLevel(DefaultTraits.Commander, skillLevel);
-            hero.ChangeState(Hero.CharacterStates.Active);
-            hero.Clan = clan;
+            mp.MemberRoster.AddToCounts(companion.CharacterObject, 1, false, 0, 0, true, -1);
+            int traitLevel = MBMath.ClampInt(1, DefaultTraits.Commander.MinValue, DefaultTraits.Commander.MaxValue);
+            companion.SetTraitLevel(DefaultTraits.Commander, traitLevel);
+            companion.ChangeState(Hero.CharacterStates.Active);
+            companion.Clan = clan;
             // Leadership passes briefly to the companion while it takes the party, then returns to
             // the owner.
             clan.SetLeader(mp.Party.Owner);
-            mp.ChangePartyLeader(hero.CharacterObject, false);
+            mp.ChangePartyLeader(companion.CharacterObject, false);
             clan.SetLeader(owner);
 
 
-            if (ff)
+            if (isPlayerChild)
             {
                 // The placeholder parent is a dead hero 29 years older than the owner and is set
                 // as both father and mother.
-                Hero hero1 = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, (int)owner.Age + 29);
-                hero1.UpdatePlayerGender(false);
-                hero1.ChangeState(Hero.CharacterStates.Dead);
-                owner.Father = hero1;
-                owner.Mother = hero1;
+                Hero parent = HeroCreator.CreateSpecialHero(list[MBRandom.RandomInt(list.Count)], settlement, null, null, (int)owner.Age + 29);
+                parent.UpdatePlayerGender(false);
+                parent.ChangeState(Hero.CharacterStates.Dead);
+                owner.Father = parent;
+                owner.Mother = parent;
                 owner.Father.Clan = clan;
             }
-            clan.ClanJoinFaction(oldclan.Kingdom);
+            clan.ClanJoinFaction(oldClan.Kingdom);
             mp.ChangePartyLeader(owner.CharacterObject, false);
             owner.ChangeState(Hero.CharacterStates.Active);
             // A non-wanderer owner is married to the companion, and the companion ends up as clan
             // leader.
             if (owner.CharacterObject.Occupation != Occupation.Wanderer)
             {
-                owner.Spouse = hero;
-                hero.Spouse = owner;
-                clan.SetLeader(hero);
+                owner.Spouse = companion;
+                companion.Spouse = owner;
+                clan.SetLeader(companion);
             }
 
             return clan;
